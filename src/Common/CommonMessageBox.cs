@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ATV212SystemServices.Architecture;
 using DD.FM.Architecture;
 using ArchitectureLayer.Architecture;
 using DD.FM;
