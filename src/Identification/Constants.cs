@@ -71,7 +71,7 @@ namespace ATV212SystemServices.Identification
         /// <summary>
         /// path for the device identification in the project
         /// </summary>
-        internal const string TEMP_IDENTIFICATION_PATH = "MDL#Topology|CFG#Drive_Temp|PRM#Drive_Identification|";
+        internal const string TEMP_IDENTIFICATION_PATH = "MDL#Topology|CFG#System_Temp|CFG#Drive_Temp|PRM#Drive_Identification|";
 
 
         // ================== identify DRIVE ========================================================
