@@ -1834,13 +1834,11 @@ namespace ATV212SystemServices.Common
         {
             try
             {
-                // The first call only loads the model and returns the text unchanged, so decimals
-                // apply from the next call.
                 if (decimalGroup == null)
                 {
                     IntializeDeviceModel();
                 }
-                else if ((decimalGroup != null) && (decimalParameters != null))
+                if ((decimalGroup != null) && (decimalParameters != null))
                 {
                     ParametersManager.Valorizations.Attributes.IAttribute decimalAttribute = param.GetAttribute(NBDECIMAL_ATTRIBUTE);
 
@@ -1896,7 +1894,7 @@ namespace ATV212SystemServices.Common
                 {
                     IntializeDeviceModel();
                 }
-                else if ((decimalGroup != null) && (decimalParameters != null))
+                if ((decimalGroup != null) && (decimalParameters != null))
                 {
                     ParametersManager.Valorizations.Attributes.IAttribute decimalAttribute = param.GetAttribute(NBDECIMAL_ATTRIBUTE);
 
