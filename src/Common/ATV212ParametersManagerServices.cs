@@ -1909,7 +1909,7 @@ namespace ATV212SystemServices.Common
                             {
                                 if (isDouble)
                                 {
-                                    display = (displayVal * (System.Math.Pow(10, decimalNbVal))).ToString();
+                                    display = (displayVal * (System.Math.Pow(10, decimalNbVal))).ToString("G15");
                                 }
                             }
                             else if (isDouble && decimalNbVal.Equals(1))
@@ -1918,7 +1918,7 @@ namespace ATV212SystemServices.Common
                                 // one-decimal parameter outside the group becomes 1230. The result
                                 // uses the current culture for formatting, whereas parsing uses
                                 // the invariant culture.
-                                display = (displayVal * (System.Math.Pow(100, decimalNbVal))).ToString();
+                                display = (displayVal * (System.Math.Pow(100, decimalNbVal))).ToString("G15");
                             }
                         }
                     }
