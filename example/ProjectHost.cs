@@ -150,7 +150,12 @@ namespace ATV212SystemServices.Example
                     }
                     Console.WriteLine(ShowRow(firstAndRest[0]));
                     string editText = Grid.GetEditModeValue(attribute);
-                    string newText = command == "up" ? Grid.GetEditModeIncrement(attribute, editText) : command == "down" ? Grid.GetEditModeDecrement(attribute, editText) : (firstAndRest.Length > 1 ? firstAndRest[1] : string.Empty);
+                    if (command == "edit" && firstAndRest.Length == 1)
+                    {
+                        Console.WriteLine("edit " + editText);
+                        break;
+                    }
+                    string newText = command == "up" ? Grid.GetEditModeIncrement(attribute, editText) : command == "down" ? Grid.GetEditModeDecrement(attribute, editText) : firstAndRest[1];
                     Console.WriteLine("edit " + editText + " -> " + newText + ": " + (Grid.WriteEditModeValue(this, attribute, newText) ? "written" : "refused"));
                     Console.WriteLine(ShowRow(firstAndRest[0]));
                     break;
@@ -159,7 +164,7 @@ namespace ATV212SystemServices.Example
                     Console.WriteLine("button: " + button);
                     break;
                 default:
-                    Console.WriteLine("commands: run SERVICE [FILE], get PATH, set PATH VALUE, show PARAM, edit PARAM TEXT, up PARAM, down PARAM, message TEXT, quit");
+                    Console.WriteLine("commands: run SERVICE [FILE], get PATH, set PATH VALUE, show PARAM, edit PARAM [TEXT], up PARAM, down PARAM, message TEXT, quit");
                     break;
             }
         }
