@@ -60,7 +60,7 @@ namespace ATV212SystemServices.Tests
             Assert.Equal(new object[] { false, true }, host.SystemDevice.ExecuteSynchronousDeviceService("CheckPhysicalTopology"));
             Assert.Equal(new[] { Mismatch }, host.Kernel.ServicesManager.Errors);
 
-            host.SystemDevice.ExecuteSynchronousDeviceService("UpdateTopologyFromPhysical");
+            Assert.Equal(new object[] { true }, host.SystemDevice.ExecuteSynchronousDeviceService("UpdateTopologyFromPhysical"));
 
             Assert.Equal("ATV212WD11N4", Get(host, Temp + "Drive_Reference"));
             Assert.Equal("V5.1IEXX", Get(host, Temp + "Drive_Firmware Version"));
