@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using ArchitectureLayer.Kernel;
 using ATV212SystemServices.Common;
 using DD.FM;
@@ -125,7 +124,7 @@ namespace ATV212SystemServices.Example
                 case "run":
                     object[] arguments = firstAndRest.Length > 1 ? new object[] { File.ReadAllText(firstAndRest[1]) } : new object[0];
                     object[] answer = SystemDevice.ExecuteSynchronousDeviceService(firstAndRest[0], arguments);
-                    Console.WriteLine(answer == null ? "(no such service)" : answer.Length == 0 ? "(empty answer)" : string.Join(" ", answer.Select(Format)));
+                    Console.WriteLine(answer == null ? "(no such service)" : answer.Length == 0 ? "(empty answer)" : string.Join(" ", answer));
                     break;
                 case "get":
                     attribute = GetAttribute(rest);
@@ -167,12 +166,6 @@ namespace ATV212SystemServices.Example
                     Console.WriteLine("commands: run SERVICE [FILE], get PATH, set PATH VALUE, show PARAM, edit PARAM [TEXT], up PARAM, down PARAM, message TEXT, quit");
                     break;
             }
-        }
-
-        private static string Format(object item)
-        {
-            IEnumerable<string[]> objects = item as IEnumerable<string[]>;
-            return objects != null ? string.Join(",", objects.Select(pair => string.Join("=", pair))) : Convert.ToString(item);
         }
     }
 }

@@ -89,7 +89,7 @@ namespace DD.SysDev.Protocol
             }
             if (serviceId == "ZALLANEX_IDENTIFICATION")
             {
-                return new object[] { identity[0], identity[1], identity[2], identity[3], identity[4], driveAddress, objects.Select(item => (string[])item.Clone()).ToList() };
+                return new object[] { identity[0], identity[1], identity[2], identity[3], identity[4], driveAddress, objects };
             }
             string value;
             if (serviceId == "READ_PARAMETER" && registers.TryGetValue((ushort)arguments[1], out value))

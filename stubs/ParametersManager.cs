@@ -922,26 +922,14 @@ namespace ParametersManager.Descriptors.DataTypes
     }
 
     /// <summary>
-    /// Signed 16-bit numbers within a range.
+    /// Signed 16-bit numbers.
     /// </summary>
     public class Int16Type : DataType
     {
-        private readonly short minimum;
-        private readonly short maximum;
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="Int16Type"/> class.
-        /// </summary>
-        public Int16Type(short minimum, short maximum)
-        {
-            this.minimum = minimum;
-            this.maximum = maximum;
-        }
-
         /// <inheritdoc/>
         protected override AbstractAttribute Create(string id)
         {
-            return new Int16Attribute(id, Math.Max(minimum, (short)0), minimum, maximum);
+            return new Int16Attribute(id, 0, short.MinValue, short.MaxValue);
         }
     }
 
@@ -994,7 +982,7 @@ namespace ParametersManager.Descriptors.Models
             { "String", new StringType() },
             { "Boolean", new BooleanType() },
             { "UInt16", new UInt16Type(new UInt16Range(ushort.MinValue, ushort.MaxValue)) },
-            { "Int16", new Int16Type(short.MinValue, short.MaxValue) }
+            { "Int16", new Int16Type() }
         };
 
         /// <inheritdoc/>
@@ -1195,20 +1183,12 @@ namespace ParametersManager
             descriptors[model.Id] = descriptor;
         }
 
+        /// <summary>
+        /// A Type element of a model file: labelled values, its Item elements.
+        /// </summary>
         private static IDataType LoadType(XElement typeElement)
         {
-            string kind = (string)typeElement.Attribute("Kind");
-            switch (kind)
-            {
-                case "UInt16":
-                    return new UInt16Type(new UInt16Range((ushort?)(int?)typeElement.Attribute("Min") ?? ushort.MinValue, (ushort?)(int?)typeElement.Attribute("Max") ?? ushort.MaxValue));
-                case "Int16":
-                    return new Int16Type((short?)(int?)typeElement.Attribute("Min") ?? short.MinValue, (short?)(int?)typeElement.Attribute("Max") ?? short.MaxValue);
-                case "Enum":
-                    return new UInt16EnumType(typeElement.Elements("Item").Select(item => new KeyValuePair<ushort, string>((ushort)(int)item.Attribute("Value"), (string)item.Attribute("Label"))).ToList());
-                default:
-                    throw new InvalidDataException("Unknown kind of type " + kind);
-            }
+            return new UInt16EnumType(typeElement.Elements("Item").Select(item => new KeyValuePair<ushort, string>((ushort)(int)item.Attribute("Value"), (string)item.Attribute("Label"))).ToList());
         }
 
         private static Configuration LoadConfiguration(XElement configurationElement, IElement parent, ModelDescriptor descriptor, Dictionary<string, string> attributeTypes)

@@ -41,7 +41,7 @@ namespace DD.SysDev.Architecture
     /// <summary>
     /// A device run by a kernel.
     /// </summary>
-    public class DeviceBrick : IDeviceBrick, IArchitectureElement
+    public class DeviceBrick : IDeviceBrick
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="DeviceBrick"/> class.
