@@ -99,12 +99,11 @@ namespace ATV212SystemServices.Common
         {
 
             // SwitchMode must be valorized before the execution of parent method.
-            var attr = ((DeviceBrick)systemDevice).ParametersManager.GetAttribute(string.Format(STANDARD_SELECTED_ITEM_PATH, DRIVE_ATV212));
-
-            // The attribute lookup above already casts systemDevice, so this check only guards the
-            // switch-mode lookup below and does not protect that earlier access.
+            // Without the system device both lookups are skipped.
             if (systemDevice != null)
             {
+                var attr = ((DeviceBrick)systemDevice).ParametersManager.GetAttribute(string.Format(STANDARD_SELECTED_ITEM_PATH, DRIVE_ATV212));
+
                 // The application-wide mode switch lives in the extra-data parameters under the
                 // environment states, not in the drive's own identification parameters.
                 var switchModeAtt = ((DeviceBrick)systemDevice).ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#SwitchMode");

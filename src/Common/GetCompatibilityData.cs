@@ -109,9 +109,9 @@ namespace ATV212SystemServices.Common
             }
             else
             {
-                // An unparsable or out-of-range value gives zeros instead of an error, so the
-                // whole string is still built.
-                hex += "00000000";
+                // An unparsable or out-of-range value gives four zeros instead of an error, so the
+                // whole string is still built with its fixed layout.
+                hex += "0000";
             }
 
             return hex;
