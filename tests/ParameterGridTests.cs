@@ -26,6 +26,10 @@ namespace ATV212SystemServices.Tests
             Assert.Equal("UL = 50.0 Hz  (min 0.5 Hz, max 50.0 Hz)", host.ShowRow("UL"));
             Assert.Equal("50.0 Hz", host.Grid.GetDisplayModeValue(host.Parameter("UL", "FactoryValue")));
             Assert.Equal("50.0|0.5|50.0", Raw(host, "UL", "DisplayedValue", "DisplayedMinValue", "DisplayedMaxValue"));
+
+            host.Run("set MDL#DeviceParameters|CFG#RAM|PRM#UL|ATB#Value 4005");
+            host.ShowRow("UL");
+            Assert.Equal("400.5", Raw(host, "UL", "DisplayValue"));
         }
 
         [Theory]
@@ -55,6 +59,16 @@ namespace ATV212SystemServices.Tests
             host.Run("edit F701 1");
             Assert.Equal("4.75", host.Grid.GetEditModeDecrement(host.Parameter("tHr"), "4.80"));
             Assert.Equal("2.35", host.Grid.GetEditModeIncrement(host.Parameter("F601"), "2.30"));
+        }
+
+        [Fact]
+        public void F701DependentStepsUpByOneUnitWhenOnePercentOfTheRatingIsLess()
+        {
+            ProjectHost host = TestHost.Open();
+            host.Run("set MDL#DeviceParameters|CFG#RAM|PRM#FB58|ATB#Value 4");
+            host.Run("edit F701 1");
+
+            Assert.Equal("0.13", host.Grid.GetEditModeIncrement(host.Parameter("F601"), "0.12"));
         }
 
         [Fact]

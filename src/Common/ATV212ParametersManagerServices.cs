@@ -176,30 +176,35 @@ namespace ATV212SystemServices.Common
                             ushort tempValue;
                             if (dispAttrib != null && ushort.TryParse(relatedAttribute.AsString(), out tempValue))
                             {
-                                // Integer division happens before the widening to double, so 505
-                                // yields 50, not 50.5.
-                                double test = tempValue / 10;
+                                // The division is done in floating point, so 505 yields 50.5.
+                                double test = tempValue / 10.0;
                                 dispAttrib.ChangeFrom(this, test);
                             }
                             // The handler unsubscribes itself after its first call. It is
                             // subscribed again each time the value is formatted for display, so
-                            // dependents follow every displayed change without stacking handlers.
+                            // dependents follow every displayed change; removing it first keeps
+                            // repeated displays from stacking handlers.
+                            relatedAttribute.ValueChanged -= new ParametersManager.Valorizations.Attributes.IAttributeValueChangedHandler(relatedAttribute_ValueChanged);
                             relatedAttribute.ValueChanged += new ParametersManager.Valorizations.Attributes.IAttributeValueChangedHandler(relatedAttribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("F701"))
                         {
+                            relatedAttribute.ValueChanged -= new IAttributeValueChangedHandler(relatedF701Attribute_ValueChanged);
                             relatedAttribute.ValueChanged += new IAttributeValueChangedHandler(relatedF701Attribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("AU4"))
                         {
+                            relatedAttribute.ValueChanged -= new IAttributeValueChangedHandler(relatedAU4Attribute_ValueChanged);
                             relatedAttribute.ValueChanged += new IAttributeValueChangedHandler(relatedAU4Attribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("F311"))
                         {
+                            relatedAttribute.ValueChanged -= new IAttributeValueChangedHandler(relatedF311Attribute_ValueChanged);
                             relatedAttribute.ValueChanged += new IAttributeValueChangedHandler(relatedF311Attribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("F829"))
                         {
+                            relatedAttribute.ValueChanged -= new IAttributeValueChangedHandler(relatedF829Attribute_ValueChanged);
                             relatedAttribute.ValueChanged += new IAttributeValueChangedHandler(relatedF829Attribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("F324"))
@@ -210,6 +215,7 @@ namespace ATV212SystemServices.Common
                             {
                                 UpdateParamValueOfF324DependentParam(valueAttribute);
                             }
+                            relatedAttribute.ValueChanged -= new IAttributeValueChangedHandler(relatedF324Attribute_ValueChanged);
                             relatedAttribute.ValueChanged += new IAttributeValueChangedHandler(relatedF324Attribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("F415"))
@@ -1356,8 +1362,9 @@ namespace ATV212SystemServices.Common
                         // below catches later sets to true.
                         fromMultiloader.ChangeFrom(this, false);
                     }
-                    // This runs every time IntializeDeviceModel is called, so the handler can be
-                    // added more than once.
+                    // This runs every time IntializeDeviceModel is called, so the handler is
+                    // removed first to be added only once.
+                    fromMultiloader.ValueChanged -= new IAttributeValueChangedHandler(fromMultiloader_ValueChanged);
                     fromMultiloader.ValueChanged += new IAttributeValueChangedHandler(fromMultiloader_ValueChanged);
                 }
             }
@@ -1467,14 +1474,15 @@ namespace ATV212SystemServices.Common
                         double editModeVal = 0.0;
                         double.TryParse(oldEditModeValue, out editModeVal);
                         paramVal = paramVal * 10;
-                        // Worked example with FB58 = 4.8 and a typed 12: the rating is scaled to
-                        // 48, 12 is 25 percent of it, and one percent step up gives (25 + 1) * 48
-                        // / 100 = 12.48. The next line then leaves 12.48 - 1 = 11.48, which is
-                        // floored to 11, and the base increment adds its own step on top.
+                        // Worked example with a scaled rating of 48 and 12: 12 is 25 percent of
+                        // it, and one percent step up gives (25 + 1) * 48 / 100 = 12.48. The next
+                        // line leaves 12.48 - 1 = 11.48, which is floored to 11 and, being below
+                        // 12, raised back to 12, so the base increment's own step gives 13.
                         displayVal = ((System.Math.Round(editModeVal * 100 / paramVal)+ 1) * paramVal) / 100;
+                        double startVal = editModeVal;
                         editModeVal += displayVal - (editModeVal + 1);
 
-                        editModeVal = System.Math.Floor(editModeVal);
+                        editModeVal = System.Math.Max(System.Math.Floor(editModeVal), startVal);
 
                         oldEditModeValue = editModeVal.ToString();
                         notFromSpinControl = false;
