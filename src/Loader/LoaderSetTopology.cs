@@ -99,6 +99,8 @@ namespace ATV212SystemServices.Loader
 
             bool success = true;
             object structureArgument = arguments[0];
+            IAttribute currentUseCase = null;
+            string previousUseCase = null;
 
             try
             {
@@ -107,8 +109,8 @@ namespace ATV212SystemServices.Loader
                 {
                     //mark the applicative state while the loader data is written
                     string currentUseCasePath = "MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#CurrentUC";
-                    IAttribute currentUseCase = (IAttribute)systemDevice.ExtraDataParametersManager.GetElement(currentUseCasePath);
-                    string previousUseCase = currentUseCase.AsString();
+                    currentUseCase = (IAttribute)systemDevice.ExtraDataParametersManager.GetElement(currentUseCasePath);
+                    previousUseCase = currentUseCase.AsString();
                     currentUseCase.ChangeFromString(this, "LoaderAction");
 
                     //get the compat data. 
@@ -145,7 +147,7 @@ namespace ATV212SystemServices.Loader
                                         // The FB05 value indexes the reference dictionary as
                                         // decimal text, so an unknown value throws
                                         // KeyNotFoundException. The outer catch turns that into
-                                        // success = false, and CurrentUC is then not restored.
+                                        // success = false and restores CurrentUC.
                                         atrib02.ChangeFromString(this, referenceFB05.FB05ReferencePair[compData[i].ToString()] + "C");
                                     }
                                     else
@@ -196,8 +198,8 @@ namespace ATV212SystemServices.Loader
 
                     }
 
-                    // Restores the use case saved before the loop. This runs only when no
-                    // exception was thrown inside the block.
+                    // Restores the use case saved before the loop; the catch below restores it
+                    // when an exception was thrown inside the block.
                     currentUseCase.ChangeFromString(this, previousUseCase);
                 }
 
@@ -212,6 +214,10 @@ namespace ATV212SystemServices.Loader
             catch (Exception)
             {
                 success = false;
+                if (currentUseCase != null)
+                {
+                    currentUseCase.ChangeFromString(this, previousUseCase);
+                }
             }
 
             return new object[] { success };
