@@ -73,6 +73,7 @@ namespace ATV212SystemServices.Identification
             if (protocolsManager.GetWorkingPhysicalProtocol() != Constants.MODBUS_SL_ID)
             {
                 if (wr != null) wr.WriteLine("Ko !!");
+                if (wr != null) wr.Close();
                 return false;
             }
             if (wr != null) wr.WriteLine("Ok");
@@ -97,12 +98,14 @@ namespace ATV212SystemServices.Identification
                     else
                     {
                         if (wr != null) wr.WriteLine("Ko !!");
+                        if (wr != null) wr.Close();
                         return false;
                     }
                 }
                 else
                 {
                     if (wr != null) wr.WriteLine("Ko !!");
+                    if (wr != null) wr.Close();
                     return false;
                 }
             }
@@ -202,14 +205,13 @@ namespace ATV212SystemServices.Identification
                     break;
                 }
             }
-            // Serial text longer than 16 characters is dropped, leaving an empty string, which is
-            // then written to the project.
+            // Serial text longer than 16 characters is dropped and not written to the project.
             if (ss.Length <= 16)
             {
                 controlBoardSerialNumber += ss.ToString();
             }
 
-            if (controlBoardSerialNumber.Length <= 16)
+            if (ss.Length <= 16)
             {
                 // Also written when a read failed part way, so a partial serial number can be
                 // stored.
@@ -249,7 +251,7 @@ namespace ATV212SystemServices.Identification
                 powerBoardSerialNumber += ss.ToString();
             }
             
-            if (powerBoardSerialNumber.Length <= 16)
+            if (ss.Length <= 16)
             {
                 UpdateInformationToProject("ATB#Drive_Internal Card 2 Info.Serial number" , powerBoardSerialNumber);
             }
@@ -387,7 +389,7 @@ namespace ATV212SystemServices.Identification
             // Update Serial numer (productSerialNumber).
             if (wr != null) wr.WriteLine("  Serial number : " + productSerialNumber);
             // Over-long serials are only logged, never written to the project.
-            if (productSerialNumber.Length <= 16)
+            if (ss.Length <= 16)
             {
                 UpdateInformationToProject("ATB#Drive_Product serial number", productSerialNumber);
             }
@@ -459,12 +461,11 @@ namespace ATV212SystemServices.Identification
             if (userConnectionInfo.Length != 0)
             {
                 object[] connect = systemDevice.protocolsManager.Connect(new object[] { (byte)userConnectionInfo[0],30000 });
-                if (connect == null)
+                if (connect == null || connect.Length == 0)
                 {
                     kernel.ServicesManager.NotifyError(ErrorLevel.CRITICAL, "Connection Lost");
                     return new object[] { false };
                 }
-                // A non-null but empty connect result throws IndexOutOfRangeException here.
                 msconnectionId = (string)connect[0];
             }
             object[] rslt = systemDevice.protocolsManager.ExecuteCommunicationService("ZALLANEX_IDENTIFICATION", new object[] { msconnectionId, (byte)1, 4000 });
@@ -475,10 +476,10 @@ namespace ATV212SystemServices.Identification
                 return new object[] { false };
             }
 
-            if (rslt != null && rslt.Length != 0)
+            if (rslt != null && rslt.Length == 7)
             {
-                // Assumes the result has at least 7 items, with entry 1 of the list holding the
-                // reference.
+                // Entry 1 of the list in item 6 holds the reference; a result of another length
+                // gives no reference, so it counts as a mismatch.
                 physicalReference = ((List<string[]>)rslt[6])[1][1];
             }
 
@@ -546,6 +547,7 @@ namespace ATV212SystemServices.Identification
         private bool CompareDriveToDeviceTopo()
         {
             bool ret = false;
+            driveReference = null;
             connectionId = Connect();
             if (connectionId != null)
             {
