@@ -30,13 +30,13 @@ namespace ATV212SystemServices.Identification
         /// <summary>
         /// Identifiant of connection of modbus
         /// </summary>
-        private string msconnectionId;
+        private string connectionId;
 
         /// <summary>
         /// ATV212UpdateFromPhysical constructor
         /// </summary>
         public ATV212UpdateFromPhysical(IDeviceBrick serviceOwner) :
-            base("UpdateTopologyFromPhysical", (IServiceOwner)serviceOwner)
+            base("UpdateTopologyFromPhysical", serviceOwner)
         {
         }
 
@@ -93,7 +93,7 @@ namespace ATV212SystemServices.Identification
                 {
                     if (connect.Length != 0)
                     {
-                        msconnectionId = (string)connect[0];
+                        connectionId = (string)connect[0];
                     }
                     else
                     {
@@ -111,7 +111,7 @@ namespace ATV212SystemServices.Identification
             }
             else
             {
-                // With no connection info, no connection is opened and msconnectionId keeps its
+                // With no connection info, no connection is opened and connectionId keeps its
                 // previous value; the services below then run with it.
                 if (wr != null) wr.WriteLine("Ko !!");
             }
@@ -133,10 +133,10 @@ namespace ATV212SystemServices.Identification
 
             bool isSetAttributeSuccess;
             if (wr != null) wr.Write("IDENTITIFICATION_SERVICEID : ");
-            object[] rslt = protocolsManager.ExecuteCommunicationService(Constants.IDENTITIFICATION_SERVICEID, new object[] { msconnectionId, (byte)1, Constants.TIME_OUT });
+            object[] identification = protocolsManager.ExecuteCommunicationService(Constants.IDENTIFICATION_SERVICE_ID, new object[] { connectionId, (byte)1, Constants.TIME_OUT });
             // The identification service must return exactly 7 items; element 6 carries the object
             // list read in GetDeviceInformation.
-            if (rslt== null || rslt.Length!=7)
+            if (identification== null || identification.Length!=7)
             {
 
                 if (wr != null) wr.WriteLine("Ko !!  null or length != 7 !");
@@ -154,7 +154,7 @@ namespace ATV212SystemServices.Identification
                 if (wr != null) wr.WriteLine(isSetAttributeSuccess);
 
                 if (wr != null) wr.WriteLine("GetDeviceInformation : ");
-                if (isSetAttributeSuccess) isSetAttributeSuccess = GetDeviceInformation(rslt, wr);
+                if (isSetAttributeSuccess) isSetAttributeSuccess = GetDeviceInformation(identification, wr);
                 if (wr != null) wr.WriteLine("=> result : "+ isSetAttributeSuccess.ToString() );
                 
                 if (wr != null) wr.Write("GetControlBoardInfo : ");
@@ -170,7 +170,7 @@ namespace ATV212SystemServices.Identification
             }
 
             // Disconnect
-            protocolsManager.Disconnect(new object[] { msconnectionId, Constants.TIME_OUT });
+            protocolsManager.Disconnect(new object[] { connectionId, Constants.TIME_OUT });
 
             if (wr != null) wr.Close();
 
@@ -187,17 +187,17 @@ namespace ATV212SystemServices.Identification
             string controlBoardSerialNumber = string.Empty;
             object[] identificationControlBoardInfoValue;
 
-            string ss = "";
+            string serialText = "";
      
             // Four consecutive registers, whose values are concatenated as text to form the serial
             // number.
-            ushort[] add = new ushort[4] { 64898, 64899, 64900 , 64901 };
-            for (ushort idx = 0; idx < add.Length; idx++) 
+            ushort[] addresses = new ushort[4] { 64898, 64899, 64900 , 64901 };
+            for (ushort idx = 0; idx < addresses.Length; idx++) 
             {
-                identificationControlBoardInfoValue = ReadParameter(add[idx]);
+                identificationControlBoardInfoValue = ReadParameter(addresses[idx]);
                 if (identificationControlBoardInfoValue != null && identificationControlBoardInfoValue.Length == 2)
                 {
-                    ss += identificationControlBoardInfoValue[1];
+                    serialText += identificationControlBoardInfoValue[1];
                 }
                 else 
                 {
@@ -206,16 +206,16 @@ namespace ATV212SystemServices.Identification
                 }
             }
             // Serial text longer than 16 characters is dropped and not written to the project.
-            if (ss.Length <= 16)
+            if (serialText.Length <= 16)
             {
-                controlBoardSerialNumber += ss.ToString();
+                controlBoardSerialNumber += serialText;
             }
 
-            if (ss.Length <= 16)
+            if (serialText.Length <= 16)
             {
                 // Also written when a read failed part way, so a partial serial number can be
                 // stored.
-                UpdateInformationToProject("ATB#Drive_Internal Card 1 Info.Serial number", controlBoardSerialNumber);
+                UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_CONTROLBOARD_SERIALNO, controlBoardSerialNumber);
             }
             return isSetAttributeSuccess;
             
@@ -230,15 +230,15 @@ namespace ATV212SystemServices.Identification
 
             bool isSetAttributeSuccess = true;
             object[] identificationPowerBoardInfoValue;
-            string ss = "";
+            string serialText = "";
             // Same four-register concatenation as the control board, at a different address range.
-            ushort[] add = new ushort[4] { 64402, 64403, 64404, 64405 };
-            for (ushort idx = 0; idx < add.Length; idx++)
+            ushort[] addresses = new ushort[4] { 64402, 64403, 64404, 64405 };
+            for (ushort idx = 0; idx < addresses.Length; idx++)
             {
-                identificationPowerBoardInfoValue = ReadParameter(add[idx]);
+                identificationPowerBoardInfoValue = ReadParameter(addresses[idx]);
                 if (identificationPowerBoardInfoValue != null && identificationPowerBoardInfoValue.Length == 2)
                 {
-                    ss += identificationPowerBoardInfoValue[1];
+                    serialText += identificationPowerBoardInfoValue[1];
                 }
                 else
                 {
@@ -246,14 +246,14 @@ namespace ATV212SystemServices.Identification
                     break;
                 }
             }
-            if (ss.Length <= 16)
+            if (serialText.Length <= 16)
             {
-                powerBoardSerialNumber += ss.ToString();
+                powerBoardSerialNumber += serialText;
             }
             
-            if (ss.Length <= 16)
+            if (serialText.Length <= 16)
             {
-                UpdateInformationToProject("ATB#Drive_Internal Card 2 Info.Serial number" , powerBoardSerialNumber);
+                UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_POWERBOARD_SERIALNO, powerBoardSerialNumber);
             }
 
             return isSetAttributeSuccess;
@@ -267,7 +267,7 @@ namespace ATV212SystemServices.Identification
         {
             // Register FE73: hex-parsed and divided by 10 with integer division. For example,
             // "0123" gives 0x123 = 291, and 291 / 10 = 29.
-            object[] firmwareInformation = ReadParameter(65139); //FE73
+            object[] firmwareInformation = ReadParameter(Constants.FE73_ADDRESS);
             uint FC8 = 0;
             uint FC7 = 0;
             string product_Version = string.Empty;
@@ -278,16 +278,15 @@ namespace ATV212SystemServices.Identification
                 FC8 = FC8/10;
             }
 
-            firmwareInformation = ReadParameter(65138); //FE72
+            firmwareInformation = ReadParameter(Constants.FE72_ADDRESS);
             if (firmwareInformation != null && firmwareInformation.Length > 1)
             {
                 uint.TryParse(firmwareInformation[1].ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out FC7);
             }
 
-            firmwareInformation = ReadParameter(65032); //FE08
+            firmwareInformation = ReadParameter(Constants.FE08_ADDRESS);
             if (firmwareInformation != null && firmwareInformation.Length > 1)
             {
-                firmwareInformation[1].ToString();
                 uint firmwareVersion = 0;
                 uint.TryParse(firmwareInformation[1].ToString(), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out firmwareVersion);
                 // Version = (FE08 - 100) / 20 + 1 in floating point. For example, 0x182 = 386
@@ -298,15 +297,15 @@ namespace ATV212SystemServices.Identification
                 {
                     string firmwareAttribute = string.Format("V{0}IEXX", product_Version);
                     string displayedfirmwareAttribute = string.Format("V{0}IE{1}", product_Version, FC8.ToString());
-                    UpdateInformationToProject("ATB#Drive_Firmware Version", firmwareAttribute);
-                    UpdateInformationToProject("ATB#Drive_Internal Card 2 Info.Version", displayedfirmwareAttribute);
-                    UpdateInformationToProject("ATB#Drive_Displayed Firmware Version", displayedfirmwareAttribute);
+                    UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_FIRMWARE, firmwareAttribute);
+                    UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_POWERBOARD_VERSION, displayedfirmwareAttribute);
+                    UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_DISPLAYED_FIRMWARE, displayedfirmwareAttribute);
                 }
                 // Always true, because a uint's text is never empty; the control board version is
                 // therefore always written once FE08 has been read.
                 if (!string.IsNullOrEmpty(firmwareVersion.ToString()))
                 {
-                    UpdateInformationToProject("ATB#Drive_Internal Card 1 Info.Version", "V"+ product_Version+ "IE0"+FC7.ToString());
+                    UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_CONTROLBOARD_VERSION, "V"+ product_Version+ "IE0"+FC7.ToString());
                 }
             }
             else
@@ -329,7 +328,7 @@ namespace ATV212SystemServices.Identification
             // element 1 to hold the value.
             return protocolsManager.ExecuteCommunicationService("READ_PARAMETER", new object[] 
                     { 
-                        msconnectionId,
+                        connectionId,
                         address, 
                         1, 
                         Constants.TIME_OUT 
@@ -363,14 +362,14 @@ namespace ATV212SystemServices.Identification
             string deviceReference = identificationValue[1][1];
             string vendorName = identificationValue[0][1];
 
-            string ss="";
-            ushort[] add = new ushort[4] {64904, 64905, 64906 , 64907 };
-            for (ushort idx = 0; idx < add.Length; idx++) 
+            string serialText="";
+            ushort[] addresses = new ushort[4] {64904, 64905, 64906 , 64907 };
+            for (ushort idx = 0; idx < addresses.Length; idx++) 
             {
-                identificationProductSerial = ReadParameter(add[idx]);
+                identificationProductSerial = ReadParameter(addresses[idx]);
                 if (identificationProductSerial != null && identificationProductSerial.Length == 2)
                 {
-                    ss += identificationProductSerial[1];
+                    serialText += identificationProductSerial[1];
                 }
                 else 
                 {
@@ -378,9 +377,9 @@ namespace ATV212SystemServices.Identification
                     break;
                 }
             }
-            if (ss.Length <= 16)
+            if (serialText.Length <= 16)
             {
-                productSerialNumber+=ss.ToString();
+                productSerialNumber+=serialText;
             }
 
 
@@ -389,9 +388,9 @@ namespace ATV212SystemServices.Identification
             // Update Serial numer (productSerialNumber).
             if (wr != null) wr.WriteLine("  Serial number : " + productSerialNumber);
             // Over-long serials are only logged, never written to the project.
-            if (ss.Length <= 16)
+            if (serialText.Length <= 16)
             {
-                UpdateInformationToProject("ATB#Drive_Product serial number", productSerialNumber);
+                UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_PRODUCT_SERIALNO, productSerialNumber);
             }
             else
             {
@@ -399,11 +398,11 @@ namespace ATV212SystemServices.Identification
             }
 
             // Update Reference (deviceReference).
-            UpdateInformationToProject("ATB#Drive_Reference", deviceReference);
+            UpdateInformationToProject(Constants.ATTRIBUTE_DRIVE_REFERENCE, deviceReference);
             if (wr != null) wr.WriteLine("  deviceReference : " + deviceReference);
 
             // Update Vendor Name (vendorName).
-            UpdateInformationToProject("ATB#Drive_Vendor name", vendorName);
+            UpdateInformationToProject(Constants.ATTRIBUTE_VENDOR_NAME, vendorName);
             if (wr != null) wr.WriteLine("  vendorName : " + vendorName);
 
 
@@ -437,10 +436,10 @@ namespace ATV212SystemServices.Identification
         private const string SERVICE_ID = "CheckPhysicalReference";
         private const string PRODUCT_NAME = "ATV212";
         private readonly SystemDeviceBrick systemDevice;
-        private string msconnectionId;
+        private string connectionId;
 
         public CheckPhysicalReference(IDeviceBrick serviceOwner)
-            : base(SERVICE_ID, (IServiceOwner)serviceOwner)
+            : base(SERVICE_ID, serviceOwner)
         {
             systemDevice = (SystemDeviceBrick)serviceOwner;
         }
@@ -466,21 +465,21 @@ namespace ATV212SystemServices.Identification
                     kernel.ServicesManager.NotifyError(ErrorLevel.CRITICAL, "Connection Lost");
                     return new object[] { false };
                 }
-                msconnectionId = (string)connect[0];
+                connectionId = (string)connect[0];
             }
-            object[] rslt = systemDevice.protocolsManager.ExecuteCommunicationService("ZALLANEX_IDENTIFICATION", new object[] { msconnectionId, (byte)1, 4000 });
-            if (rslt == null)
+            object[] identification = systemDevice.protocolsManager.ExecuteCommunicationService(Constants.IDENTIFICATION_SERVICE_ID, new object[] { connectionId, (byte)1, Constants.TIME_OUT });
+            if (identification == null)
             {
                 kernel.ServicesManager.NotifyError(ErrorLevel.CRITICAL, "Connection Lost");
-                systemDevice.protocolsManager.Disconnect(new object[] { msconnectionId, 4000 });
+                systemDevice.protocolsManager.Disconnect(new object[] { connectionId, Constants.TIME_OUT });
                 return new object[] { false };
             }
 
-            if (rslt != null && rslt.Length == 7)
+            if (identification != null && identification.Length == 7)
             {
                 // Entry 1 of the list in item 6 holds the reference; a result of another length
                 // gives no reference, so it counts as a mismatch.
-                physicalReference = ((List<string[]>)rslt[6])[1][1];
+                physicalReference = ((List<string[]>)identification[6])[1][1];
             }
 
             // Any reference beginning with the product name passes, whatever its suffix.
@@ -492,7 +491,7 @@ namespace ATV212SystemServices.Identification
             {
                 kernel.ServicesManager.NotifyError(ErrorLevel.CRITICAL, Properties.Resources.Message_DeviceMismatch);
             }
-            systemDevice.protocolsManager.Disconnect(new object[] { msconnectionId, 4000 });
+            systemDevice.protocolsManager.Disconnect(new object[] { connectionId, Constants.TIME_OUT });
             return new object[] { referenceIsMatch };
         }
 
@@ -512,7 +511,7 @@ namespace ATV212SystemServices.Identification
         private string projectReference;
 
         public CheckPhysicalTopology(IDeviceBrick serviceOwner)
-            : base(SERVICE_ID, (IServiceOwner)serviceOwner)
+            : base(SERVICE_ID, serviceOwner)
         {
             systemDevice = (SystemDeviceBrick)serviceOwner;
         }
@@ -553,17 +552,17 @@ namespace ATV212SystemServices.Identification
             {
                 try
                 {
-                    object[] rslt = systemDevice.protocolsManager.ExecuteCommunicationService("ZALLANEX_IDENTIFICATION", new object[] { connectionId, (byte)1, 4000 });
-                    if (rslt != null)
+                    object[] identification = systemDevice.protocolsManager.ExecuteCommunicationService(Constants.IDENTIFICATION_SERVICE_ID, new object[] { connectionId, (byte)1, Constants.TIME_OUT });
+                    if (identification != null)
                     {
-                        //rslt[6] is the complete product reference returned by the drive
-                        if (rslt.Length != 7)
+                        //identification[6] is the complete product reference returned by the drive
+                        if (identification.Length != 7)
                         {
                             // The finally block still disconnects on this early return.
                             return false;
                         }
 
-                        string[] productRef = ((List<string[]>)rslt[6])[1];
+                        string[] productRef = ((List<string[]>)identification[6])[1];
                         driveReference = productRef[1];
                     }
                 }
@@ -595,7 +594,7 @@ namespace ATV212SystemServices.Identification
         /// <returns>the reference entered by user</returns>
         private string GetProjectReference()
         {
-            return systemDevice.ParametersManager.GetAttribute("MDL#Topology|CFG#Drive_Current|PRM#Drive_Identification|ATB#Drive_Reference").AsString();
+            return systemDevice.ParametersManager.GetAttribute(Constants.ATTRIBUTE_CURRENT_REFERENCE).AsString();
         }
         /// <summary>
         /// Disconects ounce done
@@ -603,7 +602,7 @@ namespace ATV212SystemServices.Identification
         private void Disconnect()
         {
             // The connection id is cleared only when Disconnect returns a non-null result.
-            if (systemDevice != null && connectionId != null && systemDevice.protocolsManager.Disconnect(new object[] { connectionId, 4000 }) != null)
+            if (systemDevice != null && connectionId != null && systemDevice.protocolsManager.Disconnect(new object[] { connectionId, Constants.TIME_OUT }) != null)
             {
                 connectionId = null;
             }
@@ -620,14 +619,14 @@ namespace ATV212SystemServices.Identification
                 object[] connect;
                 // On Modbus serial line the user's address is used; on any other protocol the
                 // fixed address 248 is used instead.
-                if (systemDevice.protocolsManager.GetWorkingPhysicalProtocol() == "59629a40-285f-11db-a98b-0800200c9a66")
+                if (systemDevice.protocolsManager.GetWorkingPhysicalProtocol() == Constants.MODBUS_SL_ID)
                 {
                     object[] communicationInfo = systemDevice.protocolsManager.GetUserConnectionInfoAsObjects();
-                    connect = systemDevice.protocolsManager.Connect(new object[] { (byte)communicationInfo[0], 4000 });
+                    connect = systemDevice.protocolsManager.Connect(new object[] { (byte)communicationInfo[0], Constants.TIME_OUT });
                 }
                 else
                 {
-                    connect = systemDevice.protocolsManager.Connect(new object[] { (byte)248, 4000 });
+                    connect = systemDevice.protocolsManager.Connect(new object[] { (byte)248, Constants.TIME_OUT });
                 }
                 if (connect != null && connect.Length != 0)
                 {

@@ -17,7 +17,7 @@ namespace ATV212SystemServices.Identification
         /// This service needs Arguments int connectionId,byte address,int timeout, and returns a  bool devicePrsent,byte address,string Product Reference,string Product Vsc,string Product Model,string Nameplate Label Version, string Command Version,string Adjustable Switch
 
         /// </summary>
-        internal const string IDENTITIFICATION_SERVICEID = "ZALLANEX_IDENTIFICATION";
+        internal const string IDENTIFICATION_SERVICE_ID = "ZALLANEX_IDENTIFICATION";
 
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ATV212SystemServices.Identification
         /// <summary>
         /// Vendor name
         /// </summary>
-        internal const string ATTRIBUTE_VENDER_NAME = "ATB#Drive_Vendor name";
+        internal const string ATTRIBUTE_VENDOR_NAME = "ATB#Drive_Vendor name";
 
 
 
