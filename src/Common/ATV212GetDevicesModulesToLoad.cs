@@ -50,7 +50,7 @@ namespace ATV212SystemServices.Common
         /// </summary>
         /// <param name="serviceOwner">The service owner.</param>
         public ATV212GetDevicesModulesToLoad(IDeviceBrick serviceOwner)
-            : base((IDeviceBrick)serviceOwner)
+            : base(serviceOwner)
         {
         }
 
@@ -102,11 +102,11 @@ namespace ATV212SystemServices.Common
             // Without the system device both lookups are skipped.
             if (systemDevice != null)
             {
-                var attr = ((DeviceBrick)systemDevice).ParametersManager.GetAttribute(string.Format(STANDARD_SELECTED_ITEM_PATH, DRIVE_ATV212));
+                var attr = systemDevice.ParametersManager.GetAttribute(string.Format(STANDARD_SELECTED_ITEM_PATH, DRIVE_ATV212));
 
                 // The application-wide mode switch lives in the extra-data parameters under the
                 // environment states, not in the drive's own identification parameters.
-                var switchModeAtt = ((DeviceBrick)systemDevice).ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#SwitchMode");
+                var switchModeAtt = systemDevice.ExtraDataParametersManager.GetAttribute("MDL#Environment|CFG#States|CFG#ApplicativeStates|ATB#SwitchMode");
 
                 // When the switch-mode attribute is absent the flag is left as it is, so an empty
                 // flag stays empty and no standard/expert entry will match it.

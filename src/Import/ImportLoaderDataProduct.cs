@@ -6,7 +6,9 @@ using ArchitectureLayer.Architecture.Attributes;
 using ArchitectureLayer.General;
 using ArchitectureLayer.Services;
 using DD.SysDev.Architecture;
-using DD.SysDev.System; using ParametersManager.Substructures.Configurations; using ParametersManager.Valorizations.Attributes;
+using DD.SysDev.System;
+using ParametersManager.Substructures.Configurations;
+using ParametersManager.Valorizations.Attributes;
 
 namespace ATV212SystemServices.Import
 {
@@ -111,8 +113,7 @@ namespace ATV212SystemServices.Import
                 // The device-configuration result replaces the whole result array, so its first
                 // element must be a bool. Otherwise the cast on the next line throws.
                 result = systemDevice.ExecuteSynchronousDeviceService(LOADER_CONFIGURE_DEVICES_SERVICE_ID, configData);
-                bool tempBool = (bool)result[0];
-                result[0] = tempBool;
+                result[0] = (bool)result[0];
             }
             return result;
         }

@@ -55,7 +55,7 @@ namespace ATV212SystemServices.Loader
             referenceFB05.AddToDictionary();
         }
 
-        private void SetExportModeForConversion()
+        private void SetExpertModeForConversion()
         {
             if (systemDevice != null)
             {
@@ -95,7 +95,7 @@ namespace ATV212SystemServices.Loader
 
             // Forces standard mode to "NO" before any import data is written. This runs even if
             // the argument turns out to be invalid.
-            SetExportModeForConversion();
+            SetExpertModeForConversion();
 
             bool success = true;
             object structureArgument = arguments[0];
@@ -134,8 +134,8 @@ namespace ATV212SystemServices.Loader
                             // pair. The hard version is checked as hex text, so a word of 0x130
                             // gives "130".
                             String hardVersion = String.Format("{0:X}", compData[i + 2]).ToUpperInvariant();
-                            IAttribute atrib02 = systemDevice.ParametersManager.GetAttribute(_Reference_Path);
-                            if ((atrib05 != null) && (atrib02 != null))
+                            IAttribute atribReference = systemDevice.ParametersManager.GetAttribute(_Reference_Path);
+                            if ((atrib05 != null) && (atribReference != null))
                             {
                                 atrib05.ChangeFromString(this, compData[i].ToString());
 
@@ -148,11 +148,11 @@ namespace ATV212SystemServices.Loader
                                         // decimal text, so an unknown value throws
                                         // KeyNotFoundException. The outer catch turns that into
                                         // success = false and restores CurrentUC.
-                                        atrib02.ChangeFromString(this, referenceFB05.FB05ReferencePair[compData[i].ToString()] + "C");
+                                        atribReference.ChangeFromString(this, referenceFB05.FB05ReferencePair[compData[i].ToString()] + "C");
                                     }
                                     else
                                     {
-                                        atrib02.ChangeFromString(this, referenceFB05.FB05ReferencePair[compData[i].ToString()]);
+                                        atribReference.ChangeFromString(this, referenceFB05.FB05ReferencePair[compData[i].ToString()]);
                                     }
                                 }
 
