@@ -40,7 +40,7 @@ namespace ATV212SystemServices.Common
         private const string systemExtraDataPMFullId = "ATV212#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel";
         #endregion
         #region Local Data
-        ParametersManager.Valorizations.Attributes.Enum.UInt16EnumAttribute dataSetState;
+        UInt16EnumAttribute dataSetState;
         BooleanAttribute parameterStopAttribute;
         IAttribute state_f311;
         List<IParameter> FaultHistoryParameters;
@@ -120,7 +120,7 @@ namespace ATV212SystemServices.Common
             : base(serviceOwner)
         {
             systemDevice = (SystemDeviceBrick)serviceOwner;
-            dataSetState = (ParametersManager.Valorizations.Attributes.Enum.UInt16EnumAttribute)
+            dataSetState = (UInt16EnumAttribute)
                 systemDevice.ExtraDataParametersManager.GetAttribute(CURRENTOPERATION_LABEL);
         }
         #endregion
@@ -177,15 +177,15 @@ namespace ATV212SystemServices.Common
                             if (dispAttrib != null && ushort.TryParse(relatedAttribute.AsString(), out tempValue))
                             {
                                 // The division is done in floating point, so 505 yields 50.5.
-                                double test = tempValue / 10.0;
-                                dispAttrib.ChangeFrom(this, test);
+                                double frequency = tempValue / 10.0;
+                                dispAttrib.ChangeFrom(this, frequency);
                             }
                             // The handler unsubscribes itself after its first call. It is
                             // subscribed again each time the value is formatted for display, so
                             // dependents follow every displayed change; removing it first keeps
                             // repeated displays from stacking handlers.
-                            relatedAttribute.ValueChanged -= new ParametersManager.Valorizations.Attributes.IAttributeValueChangedHandler(relatedAttribute_ValueChanged);
-                            relatedAttribute.ValueChanged += new ParametersManager.Valorizations.Attributes.IAttributeValueChangedHandler(relatedAttribute_ValueChanged);
+                            relatedAttribute.ValueChanged -= new IAttributeValueChangedHandler(relatedAttribute_ValueChanged);
+                            relatedAttribute.ValueChanged += new IAttributeValueChangedHandler(relatedAttribute_ValueChanged);
                         }
                         else if (relatedAttribute.Parent.Id.Equals("F701"))
                         {
@@ -267,12 +267,12 @@ namespace ATV212SystemServices.Common
                             if ((factoryResetGroup != null) && (factoryResetGroup.GetParameters() != null) && factoryResetGroup.GetParameters().Contains(param))
                             {
                                 IAttribute value = param.GetAttribute(VALUE_ATTRIBUTE);
-                                IAttribute factoryValue = param.GetAttribute(MAXVALUE_ATTRIBUTE);
+                                IAttribute maxValue = param.GetAttribute(MAXVALUE_ATTRIBUTE);
                                 double cv = 0.0;
-                                bool curretVal = value != null ? double.TryParse(value.AsString(), out cv) : false;
-                                double fv = 0.0;
-                                bool factVal = factoryValue != null ? double.TryParse(factoryValue.AsString(), out fv) : false;
-                                if (curretVal && factVal && fv < cv)
+                                bool currentVal = value != null ? double.TryParse(value.AsString(), out cv) : false;
+                                double mv = 0.0;
+                                bool maxVal = maxValue != null ? double.TryParse(maxValue.AsString(), out mv) : false;
+                                if (currentVal && maxVal && mv < cv)
                                 {
                                     UpdateFactorySettingsGroupParameters(factoryResetGroup);
                                 }
@@ -297,12 +297,12 @@ namespace ATV212SystemServices.Common
                 IAttribute factValue = param.GetAttribute(FACTORYVALUE_ATTRIBUTE);
                 IAttribute maxValue = param.GetAttribute(MAXVALUE_ATTRIBUTE);
                 double cv = 0.0;
-                bool curretVal = double.TryParse(currValue.AsString(), out cv);
+                bool currentVal = double.TryParse(currValue.AsString(), out cv);
 
                 double mv = 0.0;
                 bool maxVal = double.TryParse(maxValue.AsString(), out mv);
 
-                if (currValue != null && factValue != null && curretVal && maxVal && mv < cv)
+                if (currValue != null && factValue != null && currentVal && maxVal && mv < cv)
                 {
                     // Every maximum in the group that is below its current value is reset to 6000.
                     // currValue and maxValue are dereferenced before their null checks, so those
@@ -325,7 +325,7 @@ namespace ATV212SystemServices.Common
                 case 5://4:DeviceNet=OFF
                     foreach (string param in NetworkParameters)
                     {
-                        UpdateNetworParamValueOn1(param);
+                        UpdateNetworkParamValueOff(param);
                     }
                     break;
                 case 2://1:Modbus Serial=On
@@ -338,7 +338,7 @@ namespace ATV212SystemServices.Common
                         // Factory values always follow the protocol. Current values are
                         // overwritten only when flag is set, so the multiloader path passes false
                         // and keeps the loaded values.
-                        UpdateFactAndValParamValue(param, attribIntVal, FACTORYVALUE_ATTRIBUTE); ;
+                        UpdateFactAndValParamValue(param, attribIntVal, FACTORYVALUE_ATTRIBUTE);
                         if (flag)
                         {
                             UpdateFactAndValParamValue(param, attribIntVal, VALUE_ATTRIBUTE);
@@ -544,7 +544,7 @@ namespace ATV212SystemServices.Common
                 }
             }
         }
-        private void UpdateNetworParamValueOn1(string param)
+        private void UpdateNetworkParamValueOff(string param)
         {
             //ChangeFactpry value
             if (deviceModel != null)
@@ -852,7 +852,7 @@ namespace ATV212SystemServices.Common
                 {
                     foreach (string param in F701DependentParams)
                     {
-                        IParameter paramLevel = deviceModel.GetConfiguration("RAM").GetParameter((param.ToString()));
+                        IParameter paramLevel = deviceModel.GetConfiguration("RAM").GetParameter(param);
 
                         if (paramLevel != null)
                         {
@@ -1232,7 +1232,7 @@ namespace ATV212SystemServices.Common
                     if (val > attribMaxValue)
                     {
                         valAttribString = attribMaxValue.ToString();
-                        valAttrib.ChangeFromString(this, valAttribString.ToString());
+                        valAttrib.ChangeFromString(this, valAttribString);
                     }
                 }
             }
@@ -1257,7 +1257,7 @@ namespace ATV212SystemServices.Common
                         if (val < attribMinValue)
                         {
                             valAttribString = attribMinValue.ToString();
-                            valAttrib.ChangeFromString(this, valAttribString.ToString());
+                            valAttrib.ChangeFromString(this, valAttribString);
                         }
                     }
                 }
@@ -1316,7 +1316,7 @@ namespace ATV212SystemServices.Common
             if (deviceModel == null)
             {
                 //initialize devicemodel
-                IntializeDeviceModel();
+                InitializeDeviceModel();
             }
             else if (deviceModel != null)
             {
@@ -1329,7 +1329,7 @@ namespace ATV212SystemServices.Common
             }
         }
 
-        private void IntializeDeviceModel()
+        private void InitializeDeviceModel()
         {
             if (deviceModel == null)
             {
@@ -1362,7 +1362,7 @@ namespace ATV212SystemServices.Common
                         // below catches later sets to true.
                         fromMultiloader.ChangeFrom(this, false);
                     }
-                    // This runs every time IntializeDeviceModel is called, so the handler is
+                    // This runs every time InitializeDeviceModel is called, so the handler is
                     // removed first to be added only once.
                     fromMultiloader.ValueChanged -= new IAttributeValueChangedHandler(fromMultiloader_ValueChanged);
                     fromMultiloader.ValueChanged += new IAttributeValueChangedHandler(fromMultiloader_ValueChanged);
@@ -1407,7 +1407,7 @@ namespace ATV212SystemServices.Common
                 // When the kernel or the attribute is missing, persistence counts as on and fault
                 // history is left unchanged.
                 ParametersManager.Architecture.ParametersManagerBrick myPM = kernel.ElementsProvider.GetElement<ParametersManager.Architecture.ParametersManagerBrick>
-                                                                             ("ATV212#SystemDeviceModule#SystemDeviceModule.CD.ExtraData.ParameterModel");
+                                                                             (systemExtraDataPMFullId);
                 if (myPM != null)
                 {
                     persistAttribute = myPM.parameterManagerPort.GetAttribute("MDL#ExtraDataPM|CFG#ErrorStaus|ATB#Persist");
@@ -1415,8 +1415,8 @@ namespace ATV212SystemServices.Common
                     {
                         // Removing the handler before adding it keeps repeated checks from
                         // stacking subscriptions.
-                        persistAttribute.ValueChanged -= new ParametersManager.Valorizations.Attributes.IAttributeValueChangedHandler(persistAttribute_ValueChanged);
-                        persistAttribute.ValueChanged += new ParametersManager.Valorizations.Attributes.IAttributeValueChangedHandler(persistAttribute_ValueChanged);
+                        persistAttribute.ValueChanged -= new IAttributeValueChangedHandler(persistAttribute_ValueChanged);
+                        persistAttribute.ValueChanged += new IAttributeValueChangedHandler(persistAttribute_ValueChanged);
                         persist = persistAttribute.AsBoolean();
                         return persist;
                     }
@@ -1425,13 +1425,13 @@ namespace ATV212SystemServices.Common
             return persist;
         }
 
-        void persistAttribute_ValueChanged(object sender, ParametersManager.Valorizations.Attributes.IAttribute attribute)
+        void persistAttribute_ValueChanged(object sender, IAttribute attribute)
         {
             attribute.AsBoolean();
         }
-        ParametersManager.Valorizations.Attributes.IAttribute InitializeParamValues(string attribParent)
+        IAttribute InitializeParamValues(string attribParent)
         {
-            ParametersManager.Valorizations.Attributes.IAttribute attrib = null;
+            IAttribute attrib = null;
             //ChangeCurrent value
             if (deviceModel != null)
             {
@@ -1439,7 +1439,7 @@ namespace ATV212SystemServices.Common
             }
             return attrib;
         }
-        protected override string GetEditModeIncrementedValue(ParametersManager.Valorizations.Attributes.IAttribute relatedAttribute, string oldEditModeValue)
+        protected override string GetEditModeIncrementedValue(IAttribute relatedAttribute, string oldEditModeValue)
         {
             //change decimal values to integer values
             IParameter parentParam = (IParameter)relatedAttribute.Parent;
@@ -1515,8 +1515,8 @@ namespace ATV212SystemServices.Common
                     // negative bounds. All other parameters go through the unsigned conversion.
                     if (relatedAttribute.Parent.Id == "F918")
                     {
-                        minVal = ((ParametersManager.Valorizations.Attributes.Int16Attribute)min).Value;
-                        maxVal = ((ParametersManager.Valorizations.Attributes.Int16Attribute)max).Value;
+                        minVal = ((Int16Attribute)min).Value;
+                        maxVal = ((Int16Attribute)max).Value;
                     }
                     else
                     {
@@ -1543,7 +1543,7 @@ namespace ATV212SystemServices.Common
             return newEditModeValue;
         }
 
-        protected override string GetEditModeDecrementedValue(ParametersManager.Valorizations.Attributes.IAttribute relatedAttribute, string oldEditModeValue)
+        protected override string GetEditModeDecrementedValue(IAttribute relatedAttribute, string oldEditModeValue)
         {
             //change decimal values to integer values
             IParameter parentParam = (IParameter)relatedAttribute.Parent;
@@ -1620,8 +1620,8 @@ namespace ATV212SystemServices.Common
                         int maxVal = 0;
                         if (relatedAttribute.Parent.Id == "F918")
                         {
-                            minVal = ((ParametersManager.Valorizations.Attributes.Int16Attribute)min).Value;
-                            maxVal = ((ParametersManager.Valorizations.Attributes.Int16Attribute)max).Value;
+                            minVal = ((Int16Attribute)min).Value;
+                            maxVal = ((Int16Attribute)max).Value;
                         }
                         else
                         {
@@ -1660,8 +1660,8 @@ namespace ATV212SystemServices.Common
             int maxVal = 0;
             if (relatedAttribute.Parent.Id == "F918")
             {
-                minVal = ((ParametersManager.Valorizations.Attributes.Int16Attribute)minValue).Value;
-                maxVal = ((ParametersManager.Valorizations.Attributes.Int16Attribute)maxValue).Value;
+                minVal = ((Int16Attribute)minValue).Value;
+                maxVal = ((Int16Attribute)maxValue).Value;
             }
             else
             {
@@ -1672,7 +1672,7 @@ namespace ATV212SystemServices.Common
             if (relatedAttribute is IEnumerableAttribute)
             {
 
-                if (relatedAttribute is ParametersManager.Valorizations.Attributes.Mixed.AbstractMixedAttribute)
+                if (relatedAttribute is AbstractMixedAttribute)
                 {
                     if (ushort.TryParse(newEditModeValue, out testValue))
                     {
@@ -1844,11 +1844,11 @@ namespace ATV212SystemServices.Common
             {
                 if (decimalGroup == null)
                 {
-                    IntializeDeviceModel();
+                    InitializeDeviceModel();
                 }
                 if ((decimalGroup != null) && (decimalParameters != null))
                 {
-                    ParametersManager.Valorizations.Attributes.IAttribute decimalAttribute = param.GetAttribute(NBDECIMAL_ATTRIBUTE);
+                    IAttribute decimalAttribute = param.GetAttribute(NBDECIMAL_ATTRIBUTE);
 
                     if (decimalAttribute != null)
                     {
@@ -1900,11 +1900,11 @@ namespace ATV212SystemServices.Common
             {
                 if (decimalGroup == null)
                 {
-                    IntializeDeviceModel();
+                    InitializeDeviceModel();
                 }
                 if ((decimalGroup != null) && (decimalParameters != null))
                 {
-                    ParametersManager.Valorizations.Attributes.IAttribute decimalAttribute = param.GetAttribute(NBDECIMAL_ATTRIBUTE);
+                    IAttribute decimalAttribute = param.GetAttribute(NBDECIMAL_ATTRIBUTE);
 
                     if (decimalAttribute != null)
                     {
@@ -1945,7 +1945,7 @@ namespace ATV212SystemServices.Common
             {
                 if (deviceModel == null)
                 {
-                    IntializeDeviceModel();
+                    InitializeDeviceModel();
                 }
                 if (deviceModel != null)
                 {
