@@ -89,7 +89,7 @@ namespace ATV212SystemServices.Tests
         }
 
         [Fact]
-        public void EveryJobAnswersFalseWhenNoDriveAnswersAtTheUsersAddress()
+        public void EveryIdentificationServiceAnswersFalseWhenNoDriveAnswersAtTheUsersAddress()
         {
             ProjectHost host = TestHost.Open("Data/WrongUserAddress.xml");
 
